@@ -18,7 +18,7 @@ namespace Tests
 
         static UpdateDb()
         {
-            foreach (Type part in new[] { typeof(BP_selfUpdate.SelfUpdate) })
+            foreach (Type part in new[] { typeof(BP_selfUpdate.SelfUpdate), typeof(FenvaVik.ClientUpdate) })
                 part.GetField("Project_FolderFullName", BindingFlags.Public | BindingFlags.Static).SetValue(null, App);
         }
 
@@ -62,11 +62,12 @@ namespace Tests
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in Application.OpenForms)
+                foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
                     if (form.Modal)
                     {
-                        foreach (Control c in form.Controls)
-                            texts += c.Text + "\n";
+                        // Mono's message box keeps its text in a private field
+                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        texts += form.Text + ": " + (text != null ? text.GetValue(form) : "") + "\n";
                         form.DialogResult = answer;
                     }
             };

@@ -13,6 +13,7 @@ using System.Data;
 using System.Xml;
 using System.Xml.Linq;
 using System.Drawing;
+using BP_selfUpdate;
 
 namespace FenvaVik
 {
