@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.Windows.Forms;
-using UpdaterClient;
 using System.ServiceModel;
 using System.Runtime.Serialization;
 

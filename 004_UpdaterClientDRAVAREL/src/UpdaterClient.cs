@@ -4,7 +4,7 @@ using System.Windows.Media.Imaging;
 using System.ServiceModel;
 using System.Timers;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using UpdaterClient_DRAVAREL.WPFNotifyMessages;
 
 

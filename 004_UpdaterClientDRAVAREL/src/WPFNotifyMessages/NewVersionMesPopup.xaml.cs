@@ -2,7 +2,7 @@ using System.Windows.Media.Animation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 namespace UpdaterClient_DRAVAREL.WPFNotifyMessages
 {
