@@ -1,6 +1,7 @@
 using System.ServiceProcess;
 
 using ZentaVia;
+using UpdaterClient_DRAVAREL;
 
 namespace ZentaVia
 {

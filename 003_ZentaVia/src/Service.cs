@@ -15,6 +15,7 @@ using System.Linq;
 using System.Web;
 using System.Text;
 using ZentaVia.updater_online_php_dravarel;
+using UpdaterClient_DRAVAREL;
 
 namespace ZentaVia
 {
