@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using UpdateDbServer;
 
@@ -22,7 +21,7 @@ namespace Tests
                 part.GetField("Project_FolderFullName", BindingFlags.Public | BindingFlags.Static).SetValue(null, App);
         }
 
-        public UpdateDb(string settings = "", string catalog = "FOIS_UPDATE")
+        public UpdateDb(string settings = "")
         {
             if (Directory.Exists(App))
                 Directory.Delete(App, true);
@@ -31,8 +30,7 @@ namespace Tests
             File.WriteAllText(Folder + ".ini", settings);
             server = new TdsServer(new UpdateDatabase(Folder), 0);
             server.Start();
-            string config = Config(catalog);
-            Put(App, @"Config\BP_App.config", config);
+            Put(App, @"Config\BP_App.config", Config("FOIS_UPDATE"));
         }
 
         public string Config(string catalog)
@@ -81,6 +79,7 @@ namespace Tests
         {
             server.Stop();
             Directory.Delete(Folder, true);
+            File.Delete(Folder + ".ini");
         }
     }
 }
