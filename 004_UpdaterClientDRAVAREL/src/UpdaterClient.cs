@@ -76,6 +76,7 @@ namespace UpdaterClient_DRAVAREL
                                      "Устновленное ПО " + settings.ApplicationName + " Текущаяя версия ПО - " +
                                      ConvertVersion(settings.Version);
             notifyIcon.Visibility = Visibility.Visible;
+            notifyIcon.ForceCreate(false);
 
             InformMesToolTip inform_mes = new InformMesToolTip();
             inform_mes.txtToolTipDetail_Copy.Text = "Устновленное ПО \r\n" + settings.ApplicationName + "\r\n Текущаяя версия ПО - " +
