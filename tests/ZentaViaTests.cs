@@ -80,16 +80,19 @@ namespace Tests
             Assert.True(service.Subscribe(new SubscribeRequest { ApplicationId = id, ApplicationName = "ФоиС", Version = "3.1.0.0", User_Name = "ivanov", Is_cancel_check = stop, Cancel_version = postponed }));
         }
 
-        private void Package(string name, string mail = null)
+        // the online server keeps each application's packages in a folder named after its id
+        private void Package(string name, string mail = null, Guid? application = null)
         {
-            File.WriteAllText(Path.Combine(packages, name), "package " + name);
+            string folder = Directory.CreateDirectory(Path.Combine(packages, (application ?? id).ToString())).FullName;
+            File.WriteAllText(Path.Combine(folder, name), "package " + name);
             if (mail != null)
-                File.WriteAllText(Path.Combine(packages, name + ".mail"), mail);
+                File.WriteAllText(Path.Combine(folder, name + ".mail"), mail);
         }
 
         [Fact]
-        public void A_user_check_reports_the_newest_newer_package_with_its_date_and_mail_text()
+        public void A_user_check_reports_the_newest_newer_package_of_that_application_with_its_date_and_mail_text()
         {
+            Package("2026.12.05-5.1.0.0-BSmart.zip", application: Guid.NewGuid());
             Package("2026.10.01-3.0.9.0-FOIS.zip");
             Package("2026.11.01-3.1.5.0-FOIS.zip", "old");
             Package("2026.12.01-3.2.0.0-FOIS.zip", "Что нового в 3.2");
@@ -102,7 +105,7 @@ namespace Tests
             Assert.Equal("3.2.0.0", found.NewVersion);
             Assert.Equal(new DateTime(2026, 12, 1), found.DateVersion);
             Assert.Equal("Что нового в 3.2", found.MailText);
-            Assert.Equal("http://localhost:10080/DravarelUpdaterService/packages/2026.12.01-3.2.0.0-FOIS.zip", found.DownloadUrl);
+            Assert.Equal("/DravarelUpdaterService/packages/" + id + "/2026.12.01-3.2.0.0-FOIS.zip", found.DownloadUrl);
         }
 
         [Fact]

@@ -1,10 +1,12 @@
 // Stand-in for the maker's online update server, the SOAP web service behind ZentaVia's
 // DravarelUpdaterService_port_typeClient: an HttpListener on loopback that serves update packages
-// from a folder. A package is a file named <yyyy.MM.dd>-<version>-<name>; its mail text, if any,
-// is the file <package>.mail beside it.
-//   getNewVersionApp: the URL of the newest package newer than the caller's CurrentVersion
-//                     (empty when there is none) and its mail text;
-//   downloadNewVersionApp: the package's bytes as base64 rows, each ns1:file_data_row on its own line.
+// from a folder, one folder per application: <folder>/<ApplicationID>/<yyyy.MM.dd>-<version>-<name>;
+// a package's mail text, if any, is the file <package>.mail beside it.
+//   getNewVersionApp: the address /<prefix's path>packages/<ApplicationID>/<package> of the asking
+//                     application's newest package newer than its CurrentVersion (empty when there
+//                     is none), and its mail text;
+//   downloadNewVersionApp: for such an address, the package's bytes as base64 rows, each
+//                     ns1:file_data_row on its own line.
 // Everything is computed from the folder. Not part of the product.
 using System;
 using System.IO;
@@ -21,14 +23,14 @@ namespace UpdateServerSoap
     {
         private const string Ns = "urn:DravarelUpdaterService";
         private readonly string folder;
-        private readonly string prefix;
+        private readonly string packagesPath;
         private readonly HttpListener listener = new HttpListener();
 
         /// <param name="prefix">e.g. http://localhost:10080/DravarelUpdaterService/</param>
         public SoapServer(string folder, string prefix)
         {
             this.folder = folder;
-            this.prefix = prefix;
+            packagesPath = new Uri(prefix).AbsolutePath + "packages/";
             listener.Prefixes.Add(prefix);
         }
 
@@ -60,7 +62,7 @@ namespace UpdateServerSoap
                 XElement request = XDocument.Load(context.Request.InputStream).Descendants().First(e => e.Name.LocalName.EndsWith("_Request"));
                 Func<string, string> field = name => (string)request.Elements().FirstOrDefault(e => e.Name.LocalName == name);
                 if (request.Name.LocalName == "New_Version_Request")
-                    body = NewVersion(new Version(field("CurrentVersion")));
+                    body = NewVersion(field("ApplicationID"), new Version(field("CurrentVersion")));
                 else if (request.Name.LocalName == "Download_Version_Request")
                     body = Download(field("url_new_version"));
                 else
@@ -90,22 +92,24 @@ namespace UpdateServerSoap
             return !fileName.EndsWith(".mail") && parts.Length >= 3 && DateTime.TryParse(parts[0], out date) && Version.TryParse(parts[1], out version) ? version : null;
         }
 
-        private string NewVersion(Version current)
+        private string NewVersion(string applicationId, Version current)
         {
-            string newest = Directory.GetFiles(folder).Select(Path.GetFileName)
+            string applicationFolder = Path.Combine(folder, applicationId);
+            string newest = !Directory.Exists(applicationFolder) ? null : Directory.GetFiles(applicationFolder).Select(Path.GetFileName)
                 .Where(f => PackageVersion(f) != null && PackageVersion(f) > current)
                 .OrderByDescending(PackageVersion).FirstOrDefault();
-            string mail = newest != null && File.Exists(Path.Combine(folder, newest + ".mail")) ? File.ReadAllText(Path.Combine(folder, newest + ".mail")) : "";
-            return "<ns1:New_Version_Response>\n<ns1:UrlNewVersion>" + (newest == null ? "" : SecurityElement.Escape(prefix + "packages/" + Uri.EscapeDataString(newest)))
+            string mail = newest != null && File.Exists(Path.Combine(applicationFolder, newest + ".mail")) ? File.ReadAllText(Path.Combine(applicationFolder, newest + ".mail")) : "";
+            return "<ns1:New_Version_Response>\n<ns1:UrlNewVersion>" + (newest == null ? "" : SecurityElement.Escape(packagesPath + applicationId + "/" + newest))
                    + "</ns1:UrlNewVersion>\n<ns1:Mail_text>" + SecurityElement.Escape(mail) + "</ns1:Mail_text>\n</ns1:New_Version_Response>";
         }
 
+        // url: packages/<ApplicationID>/<package> under the prefix's path, as NewVersion gives it
         private string Download(string url)
         {
-            string name = Uri.UnescapeDataString(url.Substring(url.LastIndexOf('/') + 1));
-            if (PackageVersion(name) == null || !File.Exists(Path.Combine(folder, name)))
-                throw new FileNotFoundException("no package " + name);
-            byte[] package = File.ReadAllBytes(Path.Combine(folder, name));
+            string[] parts = url.StartsWith(packagesPath) ? url.Substring(packagesPath.Length).Split('/') : new string[0];
+            if (parts.Length != 2 || PackageVersion(parts[1]) == null || !File.Exists(Path.Combine(folder, parts[0], parts[1])))
+                throw new FileNotFoundException("no package " + url);
+            byte[] package = File.ReadAllBytes(Path.Combine(folder, parts[0], parts[1]));
             var rows = new StringBuilder("<ns1:Download_Version_Response>\n");
             for (int offset = 0; offset < package.Length; offset += 57)
                 rows.Append("<ns1:file_data_row>").Append(Convert.ToBase64String(package, offset, Math.Min(57, package.Length - offset))).Append("</ns1:file_data_row>\n");
@@ -115,7 +119,7 @@ namespace UpdateServerSoap
 
     public static class Program
     {
-        // Usage: UpdateServerSoap.exe <folder> [prefix]   (prefix http://localhost:10080/DravarelUpdaterService/ by default)
+        // Usage: UpdateServerSoap.exe <folder> [prefix]   (<folder>/<ApplicationID>/<package>)   (prefix http://localhost:10080/DravarelUpdaterService/ by default)
         public static int Main(string[] args)
         {
             if (args.Length < 1)
