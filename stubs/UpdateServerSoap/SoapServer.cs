@@ -119,7 +119,7 @@ namespace UpdateServerSoap
 
     public static class Program
     {
-        // Usage: UpdateServerSoap.exe <folder> [prefix]   (<folder>/<ApplicationID>/<package>)   (prefix http://localhost:10080/DravarelUpdaterService/ by default)
+        // Usage: UpdateServerSoap.exe <folder> [prefix]   (packages in <folder>/<ApplicationID>/; prefix http://localhost:10080/DravarelUpdaterService/ by default)
         public static int Main(string[] args)
         {
             if (args.Length < 1)
