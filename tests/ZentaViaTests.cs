@@ -139,7 +139,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RegisterApplication_calls_back_with_the_version()
+        public void RegisterApplication_calls_back_with_the_version_or_with_the_error_when_there_is_none()
         {
             Subscribe();
 
@@ -149,6 +149,13 @@ namespace Tests
             Assert.True(registered.BoolValue, registered.ErrorMessage);
             Assert.Equal("3.1.2.0", registered.CurrentVersion);
             Assert.Equal("ФоиС", registered.ApplicationName);
+
+            service.RegisterApplication(id, "ФоиС", "");
+
+            var failed = callback.Next<ApplicationRegisteredEventArgs>();
+            Assert.False(failed.BoolValue);
+            Assert.Equal(id, failed.ApplicationId);
+            Assert.StartsWith("applicationVersion не определено!", failed.ErrorMessage);
         }
 
         // Mono lists only "/" among the drives (NOTES.md), so a download can't pass the drive check here

@@ -776,6 +776,7 @@ namespace ZentaVia
                 OnApplicationRegistered(new ApplicationRegisteredEventArgs
                 {
                     BoolValue = false,
+                    ApplicationId = applicationId,
                     ErrorMessage = ex.Message + "\r\n" + ex.Source + "\r\n" + ex.StackTrace
                 });
                 eventLogUpdate.WriteEntry(ex.Message + "\r\n" + ex.Source + "\r\n" + ex.StackTrace, EventLogEntryType.Error);
