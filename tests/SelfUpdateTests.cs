@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Windows.Forms;
 using BP_selfUpdate;
 using Xunit;
 
@@ -27,7 +29,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Falls_back_to_FOIS_UPDATE_and_leaves_alone_the_file_the_database_lacks()
+        public void Falls_back_to_FOIS_UPDATE_and_leaves_alone_the_file_the_database_lacks_or_fails_to_serve()
         {
             using (var db = new UpdateDb())
             {
@@ -38,6 +40,16 @@ namespace Tests
                 SelfUpdate.Check_selfUpdate();
 
                 Assert.Equal("<configuration />", UpdateDb.Read(UpdateDb.App, @"Config\BP_App.config"));
+                Assert.Equal("old library", UpdateDb.Read(UpdateDb.App, @"Lib\Update\FenvaVik.dll"));
+
+                // the database lists the library, but reading its contents fails: the old library stays
+                UpdateDb.Put(UpdateDb.App, @"Config\BP_App.config", db.Config("FOIS_UPDATE"));
+                Directory.CreateDirectory(Path.Combine(db.Folder, "Lib", "Update"));
+                Process.Start("ln", "-s /nonexistent " + Path.Combine(db.Folder, "Lib", "Update", "FenvaVik.dll")).WaitForExit();
+
+                string shown = UpdateDb.AnswerMessageBoxes(DialogResult.OK, SelfUpdate.Check_selfUpdate);
+
+                Assert.Contains("SP_getCurrentFileBinary", shown);
                 Assert.Equal("old library", UpdateDb.Read(UpdateDb.App, @"Lib\Update\FenvaVik.dll"));
             }
         }

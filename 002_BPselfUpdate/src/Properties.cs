@@ -75,6 +75,7 @@ namespace BP_selfUpdate {
                 A_SqlDataReader = A_SqlCommand.ExecuteReader();
             } catch(Exception ex) {
                 Logger.Write(ex);
+                A_SqlConnection.Close();
                 return false;
             }
 

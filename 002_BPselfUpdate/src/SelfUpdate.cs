@@ -59,9 +59,12 @@ namespace BP_selfUpdate {
                 return false;
             }
 
+            // прежний файл откладывается в сторону, пока новый не получен и не записан
+            string Backup_FileFullName = DestFileFullName + ".bak";
             if(File.Exists(DestFileFullName)) {
                 try {
-                    File.Delete(DestFileFullName);
+                    File.Delete(Backup_FileFullName);
+                    File.Move(DestFileFullName, Backup_FileFullName);
                 } catch(Exception ex) {
                     MessageBox.Show(
                                     ErrorMessagePrefix
@@ -74,7 +77,16 @@ namespace BP_selfUpdate {
                 }
             }
 
-            return SelfUpdate.GetFile(FileName, DestFileFullName);
+            if(!SelfUpdate.GetFile(FileName, DestFileFullName)) {
+                if(File.Exists(Backup_FileFullName)) {
+                    File.Copy(Backup_FileFullName, DestFileFullName, true);
+                    File.Delete(Backup_FileFullName);
+                }
+                return false;
+            }
+
+            File.Delete(Backup_FileFullName);
+            return true;
         } //~UpdateFile (string FileName, string DestFileFullName)
 
         private static bool GetFile(string FileName, string DestFileFullName) {
