@@ -70,14 +70,19 @@ namespace Tests
         {
             online = new SoapServer(packages, "http://localhost:10080/DravarelUpdaterService/"); // the client address in the config
             online.Start();
-            factory = new DuplexChannelFactory<IUpdaterService>(new InstanceContext(callback), new NetTcpBinding(SecurityMode.None),
-                                                                 new EndpointAddress("net.tcp://localhost:10001/ZentaVia/"));
+            factory = Factory(callback);
             service = factory.CreateChannel();
         }
 
-        private void Subscribe(bool stop = false, string postponed = null)
+        private DuplexChannelFactory<IUpdaterService> Factory(IUpdateServiceCallback events)
         {
-            Assert.True(service.Subscribe(new SubscribeRequest { ApplicationId = id, ApplicationName = "ФоиС", Version = "3.1.0.0", User_Name = "ivanov", Is_cancel_check = stop, Cancel_version = postponed }));
+            return new DuplexChannelFactory<IUpdaterService>(new InstanceContext(events), new NetTcpBinding(SecurityMode.None),
+                                                             new EndpointAddress("net.tcp://localhost:10001/ZentaVia/"));
+        }
+
+        private void Subscribe(bool stop = false, string postponed = null, IUpdaterService client = null)
+        {
+            Assert.True((client ?? service).Subscribe(new SubscribeRequest { ApplicationId = id, ApplicationName = "ФоиС", Version = "3.1.0.0", User_Name = "ivanov", Is_cancel_check = stop, Cancel_version = postponed }));
         }
 
         // the online server keeps each application's packages in a folder named after its id
@@ -96,6 +101,11 @@ namespace Tests
             Package("2026.10.01-3.0.9.0-FOIS.zip");
             Package("2026.11.01-3.1.5.0-FOIS.zip", "old");
             Package("2026.12.01-3.2.0.0-FOIS.zip", "Что нового в 3.2");
+            // a client of the same application subscribed first and went away: its dead channel keeps no event from the others
+            ((ICommunicationObject)service).Open(); // Mono hangs opening a second client while this one is created and not open
+            var gone = Factory(new RecordingCallback());
+            Subscribe(client: gone.CreateChannel());
+            gone.Abort();
             Subscribe();
 
             service.CheckForUpdates(id, false, "ivanov");

@@ -54,19 +54,30 @@ namespace ZentaVia
             try
             {
                 CallbacksList callbacks = GetEventList(applicationId);
-                if (callbacks != null)
+                if (callbacks != null && callbacks.OnApplicationRegistered != null)
                 {
-                    func(callbacks);
-                }
-            
-                foreach (Delegate d in func.GetInvocationList())
-                {
-                    counter++;
+                    // each subscribed client gets the event on its own, so a dead channel keeps it from no one
+                    foreach (Delegate d in callbacks.OnApplicationRegistered.GetInvocationList())
+                    {
+                        IUpdateServiceCallback pushChannel = (IUpdateServiceCallback)d.Target;
+                        try
+                        {
+                            func(new CallbacksList { OnUpdateDetected = pushChannel.OnUpdateDetected, OnUpdateDownloaded = pushChannel.OnUpdateDownloaded, OnApplicationRegistered = pushChannel.OnApplicationRegistered });
+                            counter++;
+                        }
+                        catch
+                        {
+                            // the client is gone: its channel is dropped from the list
+                            callbacks.OnUpdateDetected -= pushChannel.OnUpdateDetected;
+                            callbacks.OnUpdateDownloaded -= pushChannel.OnUpdateDownloaded;
+                            callbacks.OnApplicationRegistered -= pushChannel.OnApplicationRegistered;
+                        }
+                    }
                 }
             }
             catch
             {
-                // any exceptions happened during callbacks invocation will be silently ignored
+                // any other exceptions will be silently ignored
             }
             return counter;
         }
@@ -369,6 +380,9 @@ namespace ZentaVia
         public void DownloadUpdate(Guid applicationId, string client_path_download)
         {
             Update update = null;
+            FileStream outFile = null;
+            StreamReader streamReader = null;
+            DravarelUpdaterService_port_typeClient getUpdateApplication = null;
 
              if (!EventLog.SourceExists("DownloadUpdate_Source"))
             {
@@ -421,17 +435,17 @@ namespace ZentaVia
 
 
                 eventLogUpdate.WriteEntry("начинаем вызавать веб сервис скачки", EventLogEntryType.Information);
-                DravarelUpdaterService_port_typeClient getUpdateApplication = new DravarelUpdaterService_port_typeClient();
+                getUpdateApplication = new DravarelUpdaterService_port_typeClient();
                 Download_Version_Request download_Version = new Download_Version_Request();
                 download_Version.url_new_version = update.UpdateUrl;
                 eventLogUpdate.WriteEntry("вызвали веб сервис скачивания", EventLogEntryType.Information);
 
                 getUpdateApplication.downloadNewVersionApp(download_Version);
-                FileStream outFile = new FileStream(Path.Combine(client_path_download, newFileInfo.Name), FileMode.OpenOrCreate, FileAccess.Write);
+                outFile = new FileStream(Path.Combine(client_path_download, newFileInfo.Name), FileMode.Create, FileAccess.Write);
 
                 MemoryStream replyStream = getUpdateApplication.getCustomBehavior().getUpdaterInspector().getReplyMessage();
 
-                StreamReader streamReader = new StreamReader(replyStream, Encoding.UTF8);
+                streamReader = new StreamReader(replyStream, Encoding.UTF8);
                 if (streamReader.EndOfStream)
                 {
                     streamReader.BaseStream.Position = 0;
@@ -492,6 +506,13 @@ namespace ZentaVia
                     ErrorMessage = ex.Message
                 });
             }
+            finally
+            {
+                // после ошибки файл, разбор ответа и клиент веб сервиса освобождаются здесь
+                if (outFile != null) outFile.Dispose();
+                if (streamReader != null) streamReader.Dispose();
+                if (getUpdateApplication != null) getUpdateApplication.Abort();
+            }
         }
     /// <summary>
     /// проверка обнвления
@@ -502,6 +523,8 @@ namespace ZentaVia
             string UrlNewVersion = null;
             string Mail_text = null;
             Update update = null;
+            StreamReader streamReader = null;
+            DravarelUpdaterService_port_typeClient proverkaNewVersionApp = null;
             if (!EventLog.SourceExists("CheckForUpdates_Source"))
             {
                 EventLog.CreateEventSource("CheckForUpdates_Source", "ZentaVia_Log");
@@ -527,7 +550,7 @@ namespace ZentaVia
                     eventLogUpdate.WriteEntry("проверка по расписанию", EventLogEntryType.Information);
                 }
                 eventLogUpdate.WriteEntry("начинаем вызавать веб сервис проверки обновлений", EventLogEntryType.Information);
-                DravarelUpdaterService_port_typeClient proverkaNewVersionApp = new DravarelUpdaterService_port_typeClient();
+                proverkaNewVersionApp = new DravarelUpdaterService_port_typeClient();
                 New_Version_Request new_version_request = new New_Version_Request();
                 new_version_request.ApplicationID = applicationId.ToString();
                 new_version_request.CurrentVersion = application.CurrentVersion.ToString();
@@ -539,7 +562,7 @@ namespace ZentaVia
                 MemoryStream replyStream = proverkaNewVersionApp.getCustomBehavior().getUpdaterInspector().getReplyMessage();
 
 
-                StreamReader streamReader = new StreamReader(replyStream, Encoding.UTF8);
+                streamReader = new StreamReader(replyStream, Encoding.UTF8);
                 if (streamReader.EndOfStream)
                 {
                     streamReader.BaseStream.Position = 0;
@@ -686,6 +709,12 @@ namespace ZentaVia
                     Is_Timer = is_timer
                 });
             }
+            finally
+            {
+                // после ошибки разбор ответа и клиент веб сервиса освобождаются здесь
+                if (streamReader != null) streamReader.Dispose();
+                if (proverkaNewVersionApp != null) proverkaNewVersionApp.Abort();
+            }
         }
 
         public EventHandler ClientClosed
@@ -704,9 +733,15 @@ namespace ZentaVia
 
         private void CheckForUpdatesTimeEvent(Object source, ElapsedEventArgs e)
         {
-            foreach (var dev in applicationService.Dictionary_Applications)
+            // копия списка: подписка и отписка меняют его во время проверки
+            List<KeyValuePair<Guid, Application>> applications;
+            lock (sync)
             {
-                foreach (var dev_user in dev.Value.Dictionary_Users)
+                applications = applicationService.Dictionary_Applications.ToList();
+            }
+            foreach (var dev in applications)
+            {
+                foreach (var dev_user in dev.Value.Dictionary_Users.ToList())
                 {
                     CheckForUpdates(dev.Key, true, dev_user.Key);
                 }
