@@ -31,6 +31,7 @@ namespace Tests
             Assert.Equal(new Version(3, 2, 5), again.CancelVersion);
             Assert.True(again.Is_Cancel_Check);
             Assert.Equal(settings.Internet_Page_Address, again.Internet_Page_Address);
+            Assert.Equal("ФоиС ФБ ГРБС", settings.AppSettings.ToXml().FromXml<AppUpdaterSettings>().ApplicationName);
 
             File.WriteAllText(file, "<AppUpdaterSettings><ApplicationName>");
             Assert.Null(AppUpdaterSettings.FormFile(file));

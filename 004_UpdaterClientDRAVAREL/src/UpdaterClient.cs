@@ -24,6 +24,8 @@ namespace UpdaterClient_DRAVAREL
         DuplexChannelFactory<IUpdaterService> factory;
         bool client_faulted;
         bool client_subscribed;
+        bool auto_check;
+        int auto_check_interval = 30000;
         Timer ping_connection_timer;
 
         TaskbarIcon notifyIcon;
@@ -239,7 +241,7 @@ namespace UpdaterClient_DRAVAREL
 
         /// <summary>
         /// Runs every five minutes; does nothing while the service is not running, and rebuilds the
-        /// channel first if it faulted.
+        /// channel first, on the icon's dispatcher thread, if it faulted.
         /// </summary>
         void PingConnectionTimeEvent(object source, ElapsedEventArgs e)
         {
@@ -257,7 +259,8 @@ namespace UpdaterClient_DRAVAREL
                 else
                 {
                    
-                   if (ReConnect())
+                   // ReConnect sets the icon and the menu: it runs on their thread
+                   if (notifyIcon.Dispatcher.Invoke<bool>(ReConnect))
                    { 
                        client.AutoPingConnection();
                    }
@@ -268,7 +271,8 @@ namespace UpdaterClient_DRAVAREL
         }
         void checkItem_Click(object sender, EventArgs e)
         {
-            if (ServiceCheckStarting())
+            // a faulted channel is aborted: the menu items rebuild it first, as the ping timer does
+            if (ServiceCheckStarting() && (!client_faulted || ReConnect()))
             {
                 // false marks the check as user-requested rather than timer-driven.
                 client.CheckForUpdates(settings.ApplicationId,false,settings.UserName);
@@ -291,7 +295,7 @@ namespace UpdaterClient_DRAVAREL
         void subscribItem_Click(object sender, EventArgs e)
         {
           
-            if (ServiceCheckStarting())
+            if (ServiceCheckStarting() && (!client_faulted || ReConnect()))
             {
                 Subscribe();
                 // 4000000 ms is about 66.7 minutes between automatic checks.
@@ -308,7 +312,7 @@ namespace UpdaterClient_DRAVAREL
         void unSubscribItem_Click(object sender, EventArgs e)
         {
 
-            if (ServiceCheckStarting())
+            if (ServiceCheckStarting() && (!client_faulted || ReConnect()))
             {
                 Unsubscribe();
                 ShowInfoNotify("Соединение со службой проверки обновлений установленно успешно... \r\n Оповещение отключено...");
@@ -347,24 +351,25 @@ namespace UpdaterClient_DRAVAREL
         }
 
         /// <summary>
-        /// Replaces the channel, then unsubscribes and subscribes again so the service knows the
-        /// new callback; client_faulted is cleared only when both succeed.
+        /// Replaces the channel, then unsubscribes and, unless the user turned alerts off,
+        /// subscribes again so the service knows the new callback; client_faulted is cleared only
+        /// when both succeed.
         /// </summary>
         public bool ReConnect()
         {
             bool result = false;
+            bool is_unsubscribed = settings.Is_UnSubscribed;
             client = factory.CreateChannel();
             ((ICommunicationObject)client).Faulted += ChannelFaulted;
 
             if (Unsubscribe())
             {
-                result = Subscribe();
+                result = is_unsubscribed || Subscribe();
 
                 if (result)
                 {
-                    // Reconnect switches automatic checks off; the 30000 ms interval goes with
-                    // that call.
-                    AutoCheckEnabled(false,30000);
+                    // the new channel gets the automatic checks the user had set
+                    AutoCheckEnabled(auto_check && !is_unsubscribed, auto_check_interval);
                     client_faulted = false;
                 }
             }
@@ -479,6 +484,8 @@ namespace UpdaterClient_DRAVAREL
         /// </summary>
         public void AutoCheckEnabled(bool is_auto_check, int interval) //установка интервала проверки обновлений
         {
+            auto_check = is_auto_check;
+            auto_check_interval = interval;
             client.AutoCheckEnabled(is_auto_check, interval);
         }
         
@@ -719,7 +726,7 @@ namespace UpdaterClient_DRAVAREL
         {
             DateTime dateV1 = new DateTime(2012, 1, 1);
             DateTime dateV2 = dateV1.AddDays(ver.Build);
-            Version ver_conv = new Version(ver.Major, ver.Minor, int.Parse(dateV2.Year.ToString().Substring(2, 2) + dateV2.Month.ToString() + dateV2.Day.ToString()), ver.Revision);
+            Version ver_conv = new Version(ver.Major, ver.Minor, int.Parse(dateV2.Year.ToString().Substring(2, 2) + dateV2.Month.ToString("00") + dateV2.Day.ToString("00")), ver.Revision);
             return ver_conv.ToString();
         }
 
@@ -760,8 +767,8 @@ namespace UpdaterClient_DRAVAREL
         }
 
         /// <summary>
-        /// Writes windows-1251 bytes, then decodes the buffer as UTF-16 and trims to the outer
-        /// '&lt;' and '&gt;' characters (60 and 62).
+        /// Writes windows-1251 bytes, then decodes them with the same encoding and trims to the
+        /// outer '&lt;' and '&gt;' characters (60 and 62).
         /// </summary>
         public static string ToXml<T>(this T instance)
         {
@@ -776,9 +783,7 @@ namespace UpdaterClient_DRAVAREL
             serializer.Serialize(m_writer, instance);
             m_writer.Close();
             m_Stream.Close();
-            // GetBuffer returns the whole internal buffer, which may be larger than the written
-            // bytes, hence the trimming below.
-            result = System.Text.Encoding.Unicode.GetString(m_Stream.GetBuffer());
+            result = System.Text.Encoding.GetEncoding(1251).GetString(m_Stream.ToArray());
             result = result.Substring(result.IndexOf(System.Convert.ToChar(60)));
             result = result.Substring(0, (result.LastIndexOf(System.Convert.ToChar(62)) + 1));
 

@@ -132,9 +132,9 @@ namespace UpdaterClient_DRAVAREL
                         else
                         {
                             MessageBox.Show("Ошибка создания нового канала", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                            // the service was not told: the local settings stay as they are
+                            return;
                         }
-                        // This is reached even when reconnecting failed. The local settings and
-                        // callback are then updated although the service was not told.
                         updater_client.Update_Settings.Is_Cancel_Check = checkBox_CancelMassages.Checked;
                         updater_client.Update_Settings.CancelVersion = null;
                         updater_client.Update_Settings.OnChangeCancelCheckUpdate(updater_client.Update_Settings.ApplicationId, checkBox_CancelMassages.Checked);
@@ -181,6 +181,9 @@ namespace UpdaterClient_DRAVAREL
                     else
                     {
                         MessageBox.Show("Ошибка создания нового канала", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        // the service was not told: the version is not postponed locally either
+                        this.Close();
+                        return;
                     }
 
                     updater_client.Update_Settings.CancelVersion = version_update;
@@ -273,39 +276,40 @@ namespace UpdaterClient_DRAVAREL
         {
             try
             {
-                FrmEditMailAddress frm_mail_dialog = new FrmEditMailAddress();
-
-                if (!String.IsNullOrEmpty(updater_client.Update_Settings.Email_Account))
+                using (FrmEditMailAddress frm_mail_dialog = new FrmEditMailAddress())
                 {
-                    frm_mail_dialog.MailAddress = updater_client.Update_Settings.Email_Account;
-                }
-                frm_mail_dialog.ShowDialog(this);
+                    if (!String.IsNullOrEmpty(updater_client.Update_Settings.Email_Account))
+                    {
+                        frm_mail_dialog.MailAddress = updater_client.Update_Settings.Email_Account;
+                    }
+                    frm_mail_dialog.ShowDialog(this);
 
-                // Cancel leaves the stored address unchanged.
-                if (frm_mail_dialog.DialogResult == DialogResult.Cancel)
-                {   
-                    return;
-                }
-                // An empty address sends nothing and keeps the previously stored one.
-                if (!String.IsNullOrEmpty(frm_mail_dialog.MailAddress))
-                {
-                    // The address is remembered and used to prefill the dialog next time.
-                    updater_client.Update_Settings.Email_Account = frm_mail_dialog.MailAddress;
-                    string new_version_str = "";
-                    string mail_text = "";
-                    // Line breaks are turned into %0D%0A so they survive inside the mailto body.
-                    // The callback below gets the original, unencoded texts.
-                    new_version_str = lblMessage.Text.Replace("\r\n", "%0D%0A");
-                    mail_text = richEditMailText.Text.Replace("\r\n", "%0D%0A");
+                    // Cancel leaves the stored address unchanged.
+                    if (frm_mail_dialog.DialogResult == DialogResult.Cancel)
+                    {   
+                        return;
+                    }
+                    // An empty address sends nothing and keeps the previously stored one.
+                    if (!String.IsNullOrEmpty(frm_mail_dialog.MailAddress))
+                    {
+                        // The address is remembered and used to prefill the dialog next time.
+                        updater_client.Update_Settings.Email_Account = frm_mail_dialog.MailAddress;
+                        string new_version_str = "";
+                        string mail_text = "";
+                        // Line breaks are turned into %0D%0A so they survive inside the mailto body.
+                        // The callback below gets the original, unencoded texts.
+                        new_version_str = lblMessage.Text.Replace("\r\n", "%0D%0A");
+                        mail_text = richEditMailText.Text.Replace("\r\n", "%0D%0A");
 
-                    Process.Start("mailto:" + frm_mail_dialog.MailAddress +
-                    "?subject=Пример-Софт. Центр поддержки клиентов. Доступно новое обновление." +
-                    "&body=" + new_version_str +
-                    "%0D%0A%0D%0A" + mail_text + ";");
+                        Process.Start("mailto:" + frm_mail_dialog.MailAddress +
+                        "?subject=Пример-Софт. Центр поддержки клиентов. Доступно новое обновление." +
+                        "&body=" + new_version_str +
+                        "%0D%0A%0D%0A" + mail_text + ";");
 
-                    updater_client.Update_Settings.OnSendMailNewVersion(updater_client.Update_Settings.ApplicationId,
-                        frm_mail_dialog.MailAddress, lblMessage.Text, richEditMailText.Text);
+                        updater_client.Update_Settings.OnSendMailNewVersion(updater_client.Update_Settings.ApplicationId,
+                            frm_mail_dialog.MailAddress, lblMessage.Text, richEditMailText.Text);
                     
+                    }
                 }
             }
             catch (Exception ex)
