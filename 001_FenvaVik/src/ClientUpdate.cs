@@ -598,7 +598,10 @@ namespace FenvaVik
                     updateProgress_Form.PerformStep();
 
                     updateProgress_Form.Set_stepInfo("восстановление файла <" + file.Name + ">");
-                    GetFile(file, Project_FolderFullName + "\\" + file.Name);
+                    if (!GetFile(file, Project_FolderFullName + "\\" + file.Name))
+                    {
+                        return false;
+                    }
                 }
                 updateProgress_Form.Set_stepInfo("");
                 updateProgress_Form.Set_ProgressBar(ProgressBarStyle.Continuous, 0, 100, 10);
@@ -620,32 +623,35 @@ namespace FenvaVik
             SqlConnection sqlConnection = SQL.CreateSqlConnection();
             SqlCommand sqlCommand = SQL.CreateSqlCommand(CommandType.StoredProcedure, "SP_getLastUpdateHistory", ref sqlConnection);
 
-            sqlConnection.Open();
-            SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
-
-            while (sqlDataReader.Read())
+            using (sqlConnection)
             {
-                server_CurrentSoftwareInfo.SoftwareVersion = sqlDataReader["SoftwareVersion"].ToString();
-                server_CurrentSoftwareInfo.DatabaseVersion = sqlDataReader["DatabaseVersion"].ToString();
+                sqlConnection.Open();
+                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 
-                if (sqlDataReader["SoftwareVersionDateTime"] != System.DBNull.Value)
+                while (sqlDataReader.Read())
                 {
-                    server_CurrentSoftwareInfo.SoftwareDateTime = Convert.ToDateTime(sqlDataReader["SoftwareVersionDateTime"]);
+                    server_CurrentSoftwareInfo.SoftwareVersion = sqlDataReader["SoftwareVersion"].ToString();
+                    server_CurrentSoftwareInfo.DatabaseVersion = sqlDataReader["DatabaseVersion"].ToString();
+
+                    if (sqlDataReader["SoftwareVersionDateTime"] != System.DBNull.Value)
+                    {
+                        server_CurrentSoftwareInfo.SoftwareDateTime = Convert.ToDateTime(sqlDataReader["SoftwareVersionDateTime"]);
+                    }
+
+                    if (sqlDataReader["DatabaseVersionDate"] != System.DBNull.Value)
+                    {
+                        server_CurrentSoftwareInfo.DatabaseDate = Convert.ToDateTime(sqlDataReader["DatabaseVersionDate"]);
+                    }
+
+                    if (sqlDataReader["ClearBeforeUpdate"] != System.DBNull.Value)
+                    {
+                        server_CurrentSoftwareInfo.ClearBeforeUpdate = Convert.ToBoolean(sqlDataReader["ClearBeforeUpdate"]);
+                    }
                 }
 
-                if (sqlDataReader["DatabaseVersionDate"] != System.DBNull.Value)
-                {
-                    server_CurrentSoftwareInfo.DatabaseDate = Convert.ToDateTime(sqlDataReader["DatabaseVersionDate"]);
-                }
-
-                if (sqlDataReader["ClearBeforeUpdate"] != System.DBNull.Value)
-                {
-                    server_CurrentSoftwareInfo.ClearBeforeUpdate = Convert.ToBoolean(sqlDataReader["ClearBeforeUpdate"]);
-                }
+                sqlDataReader.Close();
+                sqlConnection.Close();
             }
-
-            sqlDataReader.Close();
-            sqlConnection.Close();
 
 
             if (server_CurrentSoftwareInfo.SoftwareVersion != null && server_CurrentSoftwareInfo.SoftwareVersion.Trim().Length > 0)
@@ -882,14 +888,17 @@ namespace FenvaVik
 
             SqlConnection sqlConnection = SQL.CreateSqlConnection();
             SqlCommand sqlCommand = SQL.CreateSqlCommand(CommandType.StoredProcedure, "SP_getFolders", ref sqlConnection);
-            sqlConnection.Open();
-            SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
-            while (sqlDataReader.Read())
+            using (sqlConnection)
             {
-                serverFolders_List.Add(sqlDataReader["FolderName"].ToString());
+                sqlConnection.Open();
+                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                while (sqlDataReader.Read())
+                {
+                    serverFolders_List.Add(sqlDataReader["FolderName"].ToString());
+                }
+                sqlDataReader.Close();
+                sqlConnection.Close();
             }
-            sqlDataReader.Close();
-            sqlConnection.Close();
 
             return serverFolders_List;
         }
@@ -1006,7 +1015,10 @@ namespace FenvaVik
                             updateProgress_Form.Set_stepInfo("обновление файла <" + file.Name + ">");
                         }
 
-                        GetFile(file, Project_FolderFullName + "\\" + file.Name);
+                        if (!GetFile(file, Project_FolderFullName + "\\" + file.Name))
+                        {
+                            return false;
+                        }
                     }
                     updateProgress_Form.Set_stepInfo("");
                     updateProgress_Form.Set_ProgressBar(ProgressBarStyle.Continuous, 0, 100, 10);
@@ -1180,21 +1192,24 @@ namespace FenvaVik
 
             SqlConnection sqlConnection = SQL.CreateSqlConnection();
             SqlCommand sqlCommand = SQL.CreateSqlCommand(CommandType.StoredProcedure, "SP_getCurrentFiles", ref sqlConnection);
-            sqlConnection.Open();
-            SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
-            while (sqlDataReader.Read())
+            using (sqlConnection)
             {
-                SoftwareFileInfo softwareFileInfo = new SoftwareFileInfo();
-                softwareFileInfo.FullName = Project_FolderFullName + "\\" + sqlDataReader["FileName"].ToString();
-                softwareFileInfo.Name = sqlDataReader["FileName"].ToString();
-                softwareFileInfo.LastWriteTime = Convert.ToDateTime(sqlDataReader["FileLastWriteTime"]);
-                softwareFileInfo.Length = Convert.ToInt32(sqlDataReader["FileLength"]);
-                softwareFileInfo.Hash = sqlDataReader["FileHash"].ToString();
+                sqlConnection.Open();
+                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                while (sqlDataReader.Read())
+                {
+                    SoftwareFileInfo softwareFileInfo = new SoftwareFileInfo();
+                    softwareFileInfo.FullName = Project_FolderFullName + "\\" + sqlDataReader["FileName"].ToString();
+                    softwareFileInfo.Name = sqlDataReader["FileName"].ToString();
+                    softwareFileInfo.LastWriteTime = Convert.ToDateTime(sqlDataReader["FileLastWriteTime"]);
+                    softwareFileInfo.Length = Convert.ToInt32(sqlDataReader["FileLength"]);
+                    softwareFileInfo.Hash = sqlDataReader["FileHash"].ToString();
 
-                serverFiles_List.Add(softwareFileInfo);
+                    serverFiles_List.Add(softwareFileInfo);
+                }
+                sqlDataReader.Close();
+                sqlConnection.Close();
             }
-            sqlDataReader.Close();
-            sqlConnection.Close();
 
             return serverFiles_List;
         }
@@ -1404,14 +1419,16 @@ namespace FenvaVik
                     Directory.CreateDirectory(DestFileInfo.DirectoryName);
                 }
 
-                FileStream fs = new FileStream(DestFileFullName, FileMode.Create, FileAccess.Write);
-                BinaryWriter w = new BinaryWriter(fs);
-                w.Write(fileBinary);
-                w.Flush();
-                fs.Flush();
+                using (FileStream fs = new FileStream(DestFileFullName, FileMode.Create, FileAccess.Write))
+                using (BinaryWriter w = new BinaryWriter(fs))
+                {
+                    w.Write(fileBinary);
+                    w.Flush();
+                    fs.Flush();
 
-                w.Close();
-                fs.Close();
+                    w.Close();
+                    fs.Close();
+                }
 
                 if (File.Exists(DestFileFullName))
                 {
@@ -1432,9 +1449,13 @@ namespace FenvaVik
             sqlCommand.Parameters.Add("@FileName", SqlDbType.VarChar, -1);
             sqlCommand.Parameters["@FileName"].Value = FileName;
 
-            sqlConnection.Open();
-            Object result = sqlCommand.ExecuteScalar();
-            sqlConnection.Close();
+            Object result;
+            using (sqlConnection)
+            {
+                sqlConnection.Open();
+                result = sqlCommand.ExecuteScalar();
+                sqlConnection.Close();
+            }
 
             if (result != null)
             {
