@@ -89,9 +89,7 @@ namespace ZentaVia
         /// <returns></returns>
         public static int OnUpdateDetected(UpdateDetectedEventArgs args)
         {
-            int counter = 0;
-            counter = PerformCallback(args.ApplicationId, callbacks => callbacks.OnUpdateDetected(args));
-            return counter;
+            return PerformCallback(args.ApplicationId, callbacks => callbacks.OnUpdateDetected(args));
         }
         /// <summary>
         /// отправка события OnUpdateDownloaded
@@ -100,9 +98,7 @@ namespace ZentaVia
         /// <returns></returns>
         public static int OnUpdateDownloaded(UpdateDownloadedEventArgs args)
         {
-            int counter = 0;
-            counter = PerformCallback(args.ApplicationId, callbacks => callbacks.OnUpdateDownloaded(args));
-            return counter;
+            return PerformCallback(args.ApplicationId, callbacks => callbacks.OnUpdateDownloaded(args));
         }
         /// <summary>
         /// отправка события OnApplicationRegistered
@@ -111,9 +107,7 @@ namespace ZentaVia
         /// <returns></returns>
         public static int OnApplicationRegistered(ApplicationRegisteredEventArgs args)
         {
-            int counter = 0;
-            counter = PerformCallback(args.ApplicationId, callbacks => callbacks.OnApplicationRegistered(args)); 
-            return counter;
+            return PerformCallback(args.ApplicationId, callbacks => callbacks.OnApplicationRegistered(args)); 
         }
         /// <summary>
         /// Обновление информации об отказах пользователя для ПО
@@ -459,17 +453,12 @@ namespace ZentaVia
                     string STR = streamReader.ReadLine();
                     if (STR.Length > 22)
                     {
-                        string STRSUV = STR.Trim().Substring(0, 19);
-                        if (STRSUV.Equals("<ns1:file_data_row>"))
+                        string STR_start = STR.Trim().Substring(0, 19);
+                        if (STR_start.Equals("<ns1:file_data_row>"))
                         {
-                            string dat = STR.Replace("<ns1:file_data_row>", "");
-                            string dat2 = dat.Replace("</ns1:file_data_row>", "");
-                            byte[] base64str;
-
-                            base64str = Convert.FromBase64String(dat2.Trim());
-                            outFile.Write(base64str, 0, base64str.Length);
-
-                            base64str = null;
+                            string file_data_row = STR.Replace("<ns1:file_data_row>", "").Replace("</ns1:file_data_row>", "");
+                            byte[] file_data = Convert.FromBase64String(file_data_row.Trim());
+                            outFile.Write(file_data, 0, file_data.Length);
                         }
                     }
                 }
@@ -575,14 +564,14 @@ namespace ZentaVia
                         if (reader.NodeType == XmlNodeType.Element &&
                             reader.Name == "ns1:UrlNewVersion")
                         {
-                            XElement novak = XNode.ReadFrom(reader) as XElement;
-                            UrlNewVersion = novak.Value;
+                            XElement element = XNode.ReadFrom(reader) as XElement;
+                            UrlNewVersion = element.Value;
                         }
                         if (reader.NodeType == XmlNodeType.Element &&
                             reader.Name == "ns1:Mail_text")
                         {
-                            XElement novak = XNode.ReadFrom(reader) as XElement;
-                            Mail_text = novak.Value;
+                            XElement element = XNode.ReadFrom(reader) as XElement;
+                            Mail_text = element.Value;
                         }
                     }
                 }
@@ -603,15 +592,13 @@ namespace ZentaVia
                 proverkaNewVersionApp.Close();
                     if (UrlNewVersion != null)
                     {
-                        String NewVersion = null;
-                        DateTime DateVersion = DateTime.Today;
                         string[] STR_mas_proverki = UrlNewVersion.Split(new Char[] { '/' });
                         string STR_poslednyay_ssilka = STR_mas_proverki[STR_mas_proverki.Length - 1];
 
                         string[] Mas_STR_poslednyay_ssilka = STR_poslednyay_ssilka.Split(new Char[] { '-' });
 
-                        NewVersion = Mas_STR_poslednyay_ssilka[1];
-                        DateVersion = DateTime.Parse(Mas_STR_poslednyay_ssilka[0]);
+                        String NewVersion = Mas_STR_poslednyay_ssilka[1];
+                        DateTime DateVersion = DateTime.Parse(Mas_STR_poslednyay_ssilka[0]);
 
                         Version n_ver = new Version(NewVersion);
 
@@ -633,10 +620,10 @@ namespace ZentaVia
 
 
                         eventLogUpdate.WriteEntry("Проверка версии выполнена успешно. Есть новая версия.", EventLogEntryType.Information);
-                        int pole = 0;
+                        int counter = 0;
                         if (!is_timer)
                         {
-                            pole = OnUpdateDetected(new UpdateDetectedEventArgs
+                            counter = OnUpdateDetected(new UpdateDetectedEventArgs
                             {
                                 BoolValue = true,
                                 ApplicationId = applicationId,
@@ -647,7 +634,7 @@ namespace ZentaVia
                                 Is_Timer = is_timer
                             });
                             
-                            eventLogUpdate.WriteEntry("Проверка версии выполнена успешно. количество событий - " + pole.ToString(), EventLogEntryType.Information);
+                            eventLogUpdate.WriteEntry("Проверка версии выполнена успешно. количество событий - " + counter.ToString(), EventLogEntryType.Information);
                         }
                         else
                             if (!application.Is_Cancel_Check(user_name))
@@ -655,7 +642,7 @@ namespace ZentaVia
                                 if (!application.Is_CancelVersion(user_name, n_ver))
                                 {
 
-                                    pole = OnUpdateDetected(new UpdateDetectedEventArgs
+                                    counter = OnUpdateDetected(new UpdateDetectedEventArgs
                                     {
                                         BoolValue = true,
                                         ApplicationId = applicationId,
@@ -665,7 +652,7 @@ namespace ZentaVia
                                         MailText = Mail_text,
                                         Is_Timer = is_timer
                                     });
-                                    eventLogUpdate.WriteEntry("Проверка версии выполнена успешно. количество событий - " + pole.ToString(), EventLogEntryType.Information);
+                                    eventLogUpdate.WriteEntry("Проверка версии выполнена успешно. количество событий - " + counter.ToString(), EventLogEntryType.Information);
                                 }
                                 else
                                 {
@@ -902,14 +889,14 @@ namespace ZentaVia
         /// <returns></returns>
         public static bool ServiceDRAVAREL_Start()
         {
-            bool poleSTatus = false;
+            bool result = false;
             foreach (ServiceController service in ServiceController.GetServices())
             {
                 if (service.ServiceName == "ZentaVia")
                 {
                     if (service.Status == ServiceControllerStatus.Running)
                     {
-                        poleSTatus = true;
+                        result = true;
                         break;
                     }
                     else
@@ -922,7 +909,7 @@ namespace ZentaVia
                         }
                         else
                         {
-                            poleSTatus = true;
+                            result = true;
                             break;
                         }
                     }
@@ -930,7 +917,7 @@ namespace ZentaVia
                 }
 
             }
-            return poleSTatus;
+            return result;
 
         }
         /// <summary>
@@ -961,8 +948,7 @@ namespace ZentaVia
                     rr.SetValue("ServicesPipeTimeout", 180000, Microsoft.Win32.RegistryValueKind.DWord);
                     rr.Close();
 
-                    Process[] processes = null;
-                    processes = Process.GetProcessesByName("DRAVAREL_Update_Manage");
+                    Process[] processes = Process.GetProcessesByName("DRAVAREL_Update_Manage");
                     if (processes != null)
                     {
                         if (processes.Length == 0)
@@ -1013,8 +999,7 @@ namespace ZentaVia
 
                     rk.DeleteValue("DRAVAREL_Update_Manage");
                     rk.Close();
-                    Process[] processes = null;
-                    processes = Process.GetProcessesByName("DRAVAREL_Update_Manage");
+                    Process[] processes = Process.GetProcessesByName("DRAVAREL_Update_Manage");
                     if (processes != null)
                     {
                         foreach (Process process in processes)

@@ -6,17 +6,17 @@ namespace ZentaVia.updater_online_php_dravarel
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class DravarelUpdaterService_port_typeClient : System.ServiceModel.ClientBase<DravarelUpdaterService_port_type>, DravarelUpdaterService_port_type
     {
-        private UpdaterBehavior b;
+        private UpdaterBehavior behavior;
 
         public UpdaterBehavior getCustomBehavior()
         {
-            return b;
+            return behavior;
         }
 
         public DravarelUpdaterService_port_typeClient()
         {
-            b = new UpdaterBehavior();
-            this.Endpoint.Behaviors.Add(b);
+            behavior = new UpdaterBehavior();
+            this.Endpoint.Behaviors.Add(behavior);
         }
 
         public DravarelUpdaterService_port_typeClient(string endpointConfigurationName) : 
