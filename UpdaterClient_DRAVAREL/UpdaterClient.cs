@@ -446,9 +446,7 @@ namespace UpdaterClient_DRAVAREL
         /// </summary>
         public bool Unsubscribe()
         {
-            bool result = false;
-
-            result = client.Unsubscribe(new UnsubscribeRequest
+            bool result = client.Unsubscribe(new UnsubscribeRequest
             {
                 ApplicationId = settings.ApplicationId
             });
@@ -768,7 +766,7 @@ namespace UpdaterClient_DRAVAREL
 
         /// <summary>
         /// Writes windows-1251 bytes, then decodes them with the same encoding and trims to the
-        /// outer '&lt;' and '&gt;' characters (60 and 62).
+        /// outer '&lt;' and '&gt;' characters.
         /// </summary>
         public static string ToXml<T>(this T instance)
         {
@@ -784,8 +782,8 @@ namespace UpdaterClient_DRAVAREL
             m_writer.Close();
             m_Stream.Close();
             result = System.Text.Encoding.GetEncoding(1251).GetString(m_Stream.ToArray());
-            result = result.Substring(result.IndexOf(System.Convert.ToChar(60)));
-            result = result.Substring(0, (result.LastIndexOf(System.Convert.ToChar(62)) + 1));
+            result = result.Substring(result.IndexOf('<'));
+            result = result.Substring(0, (result.LastIndexOf('>') + 1));
 
             return result;
         }

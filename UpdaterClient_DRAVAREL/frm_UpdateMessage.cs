@@ -294,12 +294,10 @@ namespace UpdaterClient_DRAVAREL
                     {
                         // The address is remembered and used to prefill the dialog next time.
                         updater_client.Update_Settings.Email_Account = frm_mail_dialog.MailAddress;
-                        string new_version_str = "";
-                        string mail_text = "";
                         // Line breaks are turned into %0D%0A so they survive inside the mailto body.
                         // The callback below gets the original, unencoded texts.
-                        new_version_str = lblMessage.Text.Replace("\r\n", "%0D%0A");
-                        mail_text = richEditMailText.Text.Replace("\r\n", "%0D%0A");
+                        string new_version_str = lblMessage.Text.Replace("\r\n", "%0D%0A");
+                        string mail_text = richEditMailText.Text.Replace("\r\n", "%0D%0A");
 
                         Process.Start("mailto:" + frm_mail_dialog.MailAddress +
                         "?subject=Пример-Софт. Центр поддержки клиентов. Доступно новое обновление." +
