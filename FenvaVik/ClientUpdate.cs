@@ -33,17 +33,17 @@ namespace FenvaVik
         private static readonly string Config_FolderName = "Config";
 
         private static readonly string Libs_FolderName = "Lib";
-        private static readonly string LibsUpdate_FolderName = "Lib" + "\\" + "Update";
+        private static readonly string LibsUpdate_FolderName = Libs_FolderName + "\\" + "Update";
 
 
-        private static readonly string selfUpdate_Lib_FileName = "Lib" + "\\" + "Update" + "\\" + "BP_selfUpdate.dll";
-        private static readonly string clientUpdate_Lib_FileName = "Lib" + "\\" + "Update" + "\\" + "FenvaVik.dll";
+        private static readonly string selfUpdate_Lib_FileName = LibsUpdate_FolderName + "\\" + "BP_selfUpdate.dll";
+        private static readonly string clientUpdate_Lib_FileName = LibsUpdate_FolderName + "\\" + "FenvaVik.dll";
 
         private static readonly string LocalSettings_FolderName = "LocalSettings";
 
-        private static readonly string LastVersionClearFoldersInfo_FileName = "LocalSettings" + "\\" + "LastVersionClearFoldersInfo.xml";
-        private static readonly string LastVersionClearFilesInfo_FileName = "LocalSettings" + "\\" + "LastVersionClearFilesInfo.xml";
-        private static readonly string userLocalSettings_FileName = "LocalSettings" + "\\" + "userLocalSettings.xml";
+        private static readonly string LastVersionClearFoldersInfo_FileName = LocalSettings_FolderName + "\\" + "LastVersionClearFoldersInfo.xml";
+        private static readonly string LastVersionClearFilesInfo_FileName = LocalSettings_FolderName + "\\" + "LastVersionClearFilesInfo.xml";
+        private static readonly string userLocalSettings_FileName = LocalSettings_FolderName + "\\" + "userLocalSettings.xml";
         private static readonly string settingsPPD_FileName = "settingsPPD.ini";
 
         private static bool isDRAVAREL = false;
